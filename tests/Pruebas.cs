@@ -39,8 +39,6 @@ static class Servidor {
 		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + puerto);
 	}
 
-	public static void Iniciar() { }
-
 	static async void Atender(HttpListenerContext contexto) {
 		string ruta = contexto.Request.Url.AbsolutePath;
 		string fichero = Path.Combine(AppContext.BaseDirectory, "servidor" + ruta);
@@ -64,7 +62,6 @@ public class Pruebas : IDisposable {
 	GoogleAnalyticsV4 analytics;
 
 	public Pruebas() {
-		Servidor.Iniciar();
 		Servidor.fallan = null;
 		Servidor.lentas = null;
 		PlayerPrefs.DeleteAll();
