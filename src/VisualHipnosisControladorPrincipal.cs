@@ -376,7 +376,7 @@ public class VisualHipnosisControladorPrincipal : MonoBehaviour, CGUtilidadesGen
         PlayerPrefs.SetInt("partidaSesionAA", 0);
         // fin GoogleAnalytics
 
-        var nombreFichero = "http://config.example/jfiles/superillusions/system.txt?t=" + Random.value;
+        var nombreFichero = "https://config.example/jfiles/superillusions/system.txt?t=" + Random.value;
         var timeOut = 6000;
         List<CGUtilidadesGeneral.ILeeFicheroRemoto> callbackList = new List<CGUtilidadesGeneral.ILeeFicheroRemoto>();
         callbackList.Add(this);

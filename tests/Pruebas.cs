@@ -5,7 +5,11 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -15,45 +19,85 @@ using Xunit;
 // El estado del motor es estático: las pruebas corren de una en una.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Hace de proxy de HttpClient y responde como el servidor de configuración (los ficheros de stubs/servidor), o con
-// un error 500 en las rutas que empiezan por fallan; las que empiezan por lentas tardan un segundo en responder.
-// Las peticiones https (un túnel CONNECT) fallan, como el segundo servidor.
+// Hace de proxy de HttpClient y de servidor de configuración, solo por https: abre cada túnel CONNECT con un
+// certificado de config.example, en el que el usuario confía mientras corren las pruebas, y responde con los ficheros
+// de stubs/servidor, o con un error 500 en las rutas que empiezan por fallan; las que empiezan por lentas tardan un
+// segundo en responder. Con otro nombre (el segundo servidor) el certificado no vale y la petición falla; las
+// peticiones http se cierran sin respuesta.
 static class Servidor {
 	public static string fallan;
 	public static string lentas;
+	static readonly X509Certificate2 certificado;
 
 	static Servidor() {
-		TcpListener libre = new TcpListener(IPAddress.Loopback, 0);
-		libre.Start();
-		int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
-		libre.Stop();
-		HttpListener escucha = new HttpListener();
-		// "+" acepta el Host de cada servidor (config.example...), que llega en las peticiones al proxy.
-		escucha.Prefixes.Add("http://+:" + puerto + "/");
+		CertificateRequest peticion = new CertificateRequest("CN=config.example", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+		SubjectAlternativeNameBuilder nombres = new SubjectAlternativeNameBuilder();
+		nombres.AddDnsName("config.example");
+		peticion.CertificateExtensions.Add(nombres.Build());
+		certificado = peticion.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+		X509Certificate2 publico = X509CertificateLoader.LoadCertificate(certificado.Export(X509ContentType.Cert));
+		Confiar(publico, true);
+		AppDomain.CurrentDomain.ProcessExit += (emisor, evento) => Confiar(publico, false);
+		TcpListener escucha = new TcpListener(IPAddress.Loopback, 0);
 		escucha.Start();
 		Task.Run(async () => {
 			while (true) {
-				Atender(await escucha.GetContextAsync());
+				Atender(await escucha.AcceptTcpClientAsync());
 			}
 		});
-		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + puerto);
+		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)escucha.LocalEndpoint).Port);
 	}
 
-	static async void Atender(HttpListenerContext contexto) {
-		string ruta = contexto.Request.Url.AbsolutePath;
-		string fichero = Path.Combine(AppContext.BaseDirectory, "servidor" + ruta);
-		if (lentas != null && ruta.StartsWith(lentas)) {
-			await Task.Delay(1000);
+	static void Confiar(X509Certificate2 publico, bool confiar) {
+		using (X509Store raices = new X509Store(StoreName.Root, StoreLocation.CurrentUser)) {
+			raices.Open(OpenFlags.ReadWrite);
+			if (confiar) {
+				raices.Add(publico);
+			} else {
+				raices.Remove(publico);
+			}
 		}
-		if (fallan != null && ruta.StartsWith(fallan)) {
-			contexto.Response.StatusCode = 500;
-		} else if (File.Exists(fichero)) {
-			byte[] contenido = File.ReadAllBytes(fichero);
-			contexto.Response.OutputStream.Write(contenido, 0, contenido.Length);
-		} else {
-			contexto.Response.StatusCode = 404;
+	}
+
+	static async void Atender(TcpClient cliente) {
+		try {
+			NetworkStream red = cliente.GetStream();
+			if (!(await LeerPeticion(red)).StartsWith("CONNECT ")) {
+				return;
+			}
+			await red.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n\r\n"));
+			SslStream tls = new SslStream(red);
+			await tls.AuthenticateAsServerAsync(certificado);
+			// "GET /ruta?consulta HTTP/1.1"
+			string ruta = (await LeerPeticion(tls)).Split(' ', '?')[1];
+			string fichero = Path.Combine(AppContext.BaseDirectory, "servidor" + ruta);
+			if (lentas != null && ruta.StartsWith(lentas)) {
+				await Task.Delay(1000);
+			}
+			HttpStatusCode codigo = HttpStatusCode.OK;
+			byte[] contenido = new byte[0];
+			if (fallan != null && ruta.StartsWith(fallan)) {
+				codigo = HttpStatusCode.InternalServerError;
+			} else if (File.Exists(fichero)) {
+				contenido = File.ReadAllBytes(fichero);
+			} else {
+				codigo = HttpStatusCode.NotFound;
+			}
+			await tls.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 " + (int)codigo + " " + codigo + "\r\nContent-Length: " + contenido.Length + "\r\nConnection: close\r\n\r\n"));
+			await tls.WriteAsync(contenido);
+		} catch (Exception) {
+			// El cliente rechazó el certificado o cerró la conexión.
+		} finally {
+			cliente.Close();
 		}
-		contexto.Response.Close();
+	}
+
+	// Lee la cabecera de una petición, hasta la línea en blanco, y devuelve su primera línea.
+	static async Task<string> LeerPeticion(Stream flujo) {
+		StreamReader lector = new StreamReader(flujo, Encoding.ASCII);
+		string primera = await lector.ReadLineAsync();
+		for (string linea = primera; !string.IsNullOrEmpty(linea); linea = await lector.ReadLineAsync()) { }
+		return primera ?? "";
 	}
 }
 
@@ -115,6 +159,7 @@ public class Pruebas : IDisposable {
 
 	[Fact]
 	public void LaConfiguracionDelPrimerServidorSeAplicaYSeCargaLaEscena1() {
+		// El servidor de pruebas solo responde por https: pedida por http, la configuración no llegaría.
 		Arrancar();
 		CorrerHasta(EnEscena1);
 
@@ -194,8 +239,8 @@ public class Pruebas : IDisposable {
 		Receptor receptor = new Receptor();
 		List<CGUtilidadesGeneral.ILeeFicheroRemoto> callbackList = new List<CGUtilidadesGeneral.ILeeFicheroRemoto> { receptor };
 
-		Correr(CGUtilidadesGeneral.DescargarFichero("http://config.example/lento", 200, callbackList, 7));
-		Correr(CGUtilidadesGeneral.DescargarFichero("http://config.example/jfiles/superillusions/system.txt", 6000, callbackList, 8));
+		Correr(CGUtilidadesGeneral.DescargarFichero("https://config.example/lento", 200, callbackList, 7));
+		Correr(CGUtilidadesGeneral.DescargarFichero("https://config.example/jfiles/superillusions/system.txt", 6000, callbackList, 8));
 
 		Assert.Equal(2, receptor.lecturas.Count);
 		Assert.StartsWith("2 7 ", receptor.lecturas[0]);
